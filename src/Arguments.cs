@@ -13,6 +13,7 @@ namespace RDS {
         /// </summary>
         public string CustomerID;
         public string NetBIOSName;
+        public string ServiceURL;
         public bool Quiet; // Default to no message window.
         public bool FixPermissions; // Default to no permission fix.
         public bool Sync; // Default to full sync.

@@ -572,7 +572,7 @@ namespace RDS
         /// <summary>
         /// Escapes a value for use inside an LDAP search filter.
         /// </summary>
-        static string EscapeFilterValue(string value)
+        internal static string EscapeFilterValue(string value)
         {
             // Null and empty values are returned unchanged.
             if (string.IsNullOrEmpty(value))

@@ -237,7 +237,7 @@ namespace RDS
                 Logger.Info("Permissions were previously updated " + lastCheckTime.ToString("MM/dd/yyyy HH:mm"));
                 return;
             }
-            SetPermissions(@"C:\ProgramData\Ralrevio Systems\Relay Directory Sync");
+            SetPermissions(ActiveDirectoryPath);
             SetLastPermissionsCheck(now);
         }
 
@@ -299,6 +299,16 @@ namespace RDS
                         }
                         i++;
                         Args.NetBIOSName = args[i];
+                    }
+                    else if (string.Compare("/service-url", args[i], true) == 0)
+                    {
+                        if (i + 1 >= args.Length)
+                        {
+                            MessageBox.Show("Missing service URL with /service-url switch.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            return;
+                        }
+                        i++;
+                        Args.ServiceURL = args[i];
                     }
                     else if (string.Compare("/nosync", args[i], true) == 0)
                     {
@@ -378,6 +388,10 @@ namespace RDS
                 UpdateURL = Obfuscator.Reveal("dYSHhoxWTlGRm52TnZWwZ6GptauswL7EzoXO18/HlNrf39fr3PDo8fO2/sG/9QT7Fw8RByAf3RUkJQ");
                 PresignKey = Obfuscator.Reveal("RFZtV09gaol0gWSafXp/h7SytrM");
             }
+            if (Args.ServiceURL != null)
+            {
+                UseServiceURL(Args.ServiceURL);
+            }
 
             FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
@@ -386,7 +400,7 @@ namespace RDS
 
             if (Args.FixPermissions)
             {
-                SetPermissions(@"C:\ProgramData\Ralrevio Systems\Relay Directory Sync");
+                SetPermissions(ActiveDirectoryPath);
                 return;
             }
 
@@ -671,6 +685,20 @@ namespace RDS
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new MainForm());
+        }
+
+        /// <summary>
+        /// Points every service address at one base URL; the keys stay as they are.
+        /// </summary>
+        public static void UseServiceURL(string url)
+        {
+            ChallengeURL = url + "/challenge";
+            UserInfoURL = url + "/userinfo";
+            DirectoryPresignURL = url + "/presign/directory";
+            OneRosterPresignURL = url + "/presign/oneroster";
+            v2CSVPresignURL = url + "/presign/v2csv";
+            v3CSVPresignURL = url + "/presign/v3csv";
+            UpdateURL = url + "/update";
         }
 
         public static Mutex OpenSyncMutex()

@@ -47,7 +47,7 @@ namespace RDS
         public static Settings Create()
         {
             Settings settings = new Settings();
-            settings.Directory = new Directory();
+            settings.Directory = Directory.Create();
             return settings;
         }
 
@@ -114,19 +114,27 @@ namespace RDS
         /// </summary>
         public static Settings Load()
         {
+            Settings settings;
             if (File.Exists(FileName))
             {
-                return Load(FileName);
+                settings = Load(FileName);
             }
             else
             if (File.Exists(DefaultFileName))
             {
-                return Load(DefaultFileName);
+                settings = Load(DefaultFileName);
             }
             else
             {
-                return Default();
+                settings = Default();
             }
+            // The /customer-id switch names the customer that a sync without a Ralrevio e-mail
+            // uses.
+            if (settings != null && Program.Args != null && Program.Args.CustomerID != null)
+            {
+                settings.CustomerID = Program.Args.CustomerID;
+            }
+            return settings;
         }
 
         /// <summary>
@@ -140,9 +148,7 @@ namespace RDS
             Crypto crypto = new Crypto(CryptoPassword, CryptoSalt);
             RelayPassword = crypto.Encrypt(RelayPassword);
             Directory.Password = crypto.Encrypt(Directory.Password);
-            // Holds the same list reference, not a copy; Clear() below empties the live list until
-            // Load runs again.
-            List<string> strings = EmailAttribute;
+            List<string> strings = new List<string>(EmailAttribute);
             if (EmailAttribute.Count == 1 && String.Compare(EmailAttribute[0], "mail") == 0)
             {
                 EmailAttribute.Clear();
