@@ -48,7 +48,9 @@ namespace RDS
                 r = (HttpWebResponse)ex.Response;
                 if (r != null)
                 {
-                    if (HttpStatusCode.Forbidden == r.StatusCode) // licensing error
+                    HttpStatusCode status = r.StatusCode;
+                    r.Close();
+                    if (HttpStatusCode.Forbidden == status) // licensing error
                     {
                         throw new Exception($"Customer ID: {customerID} is not licensed with Ralrevio.\nPlease contact Ralrevio Support and report error code 3202.");
                     }
@@ -60,6 +62,8 @@ namespace RDS
             }
 
             string content = new System.IO.StreamReader(r.GetResponseStream()).ReadToEnd();
+            // Closed, so the connection goes back to the pool.
+            r.Close();
 
             if (content.Length == 0)
             {
@@ -135,6 +139,7 @@ namespace RDS
             try
             { 
                 var r = (HttpWebResponse)request.GetResponse();
+                r.Close();
             }
             catch (Exception ex)
             {
@@ -219,6 +224,7 @@ namespace RDS
             try
             {
                 var r = (HttpWebResponse)request.GetResponse();
+                r.Close();
             }
             catch (Exception ex)
             {

@@ -135,7 +135,7 @@ namespace RDS
             this.grpDirectory.Controls.Add(this.btnStop);
             this.grpDirectory.Location = new System.Drawing.Point(12, 123);
             this.grpDirectory.Name = "grpDirectory";
-            this.grpDirectory.Size = new System.Drawing.Size(460, 255);
+            this.grpDirectory.Size = new System.Drawing.Size(460, 282);
             this.grpDirectory.TabIndex = 1;
             this.grpDirectory.TabStop = false;
             this.grpDirectory.Text = "Active Directory";
@@ -249,23 +249,23 @@ namespace RDS
             // 
             // lblOperation
             // 
-            this.lblOperation.Location = new System.Drawing.Point(10, 214);
+            this.lblOperation.Location = new System.Drawing.Point(10, 212);
             this.lblOperation.Name = "lblOperation";
-            this.lblOperation.Size = new System.Drawing.Size(290, 16);
+            this.lblOperation.Size = new System.Drawing.Size(440, 44);
             this.lblOperation.TabIndex = 13;
             this.lblOperation.Text = "";
             // 
             // lblCounts
             // 
-            this.lblCounts.Location = new System.Drawing.Point(10, 232);
+            this.lblCounts.Location = new System.Drawing.Point(10, 258);
             this.lblCounts.Name = "lblCounts";
-            this.lblCounts.Size = new System.Drawing.Size(290, 16);
+            this.lblCounts.Size = new System.Drawing.Size(440, 16);
             this.lblCounts.TabIndex = 14;
             this.lblCounts.Text = "";
             // 
             // btnSyncNow
             // 
-            this.btnSyncNow.Location = new System.Drawing.Point(295, 212);
+            this.btnSyncNow.Location = new System.Drawing.Point(295, 182);
             this.btnSyncNow.Name = "btnSyncNow";
             this.btnSyncNow.Size = new System.Drawing.Size(75, 23);
             this.btnSyncNow.TabIndex = 15;
@@ -275,7 +275,7 @@ namespace RDS
             // 
             // btnStop
             // 
-            this.btnStop.Location = new System.Drawing.Point(375, 212);
+            this.btnStop.Location = new System.Drawing.Point(375, 182);
             this.btnStop.Name = "btnStop";
             this.btnStop.Size = new System.Drawing.Size(75, 23);
             this.btnStop.TabIndex = 16;
@@ -291,7 +291,7 @@ namespace RDS
             this.grpFiles.Controls.Add(this.txtCSVDirectory);
             this.grpFiles.Controls.Add(this.btnSetCSV);
             this.grpFiles.Controls.Add(this.btnSyncCSV);
-            this.grpFiles.Location = new System.Drawing.Point(12, 384);
+            this.grpFiles.Location = new System.Drawing.Point(12, 411);
             this.grpFiles.Name = "grpFiles";
             this.grpFiles.Size = new System.Drawing.Size(460, 135);
             this.grpFiles.TabIndex = 2;
@@ -356,7 +356,7 @@ namespace RDS
             // 
             // btnSave
             // 
-            this.btnSave.Location = new System.Drawing.Point(397, 527);
+            this.btnSave.Location = new System.Drawing.Point(397, 554);
             this.btnSave.Name = "btnSave";
             this.btnSave.Size = new System.Drawing.Size(75, 23);
             this.btnSave.TabIndex = 3;
@@ -368,7 +368,7 @@ namespace RDS
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(484, 562);
+            this.ClientSize = new System.Drawing.Size(484, 589);
             this.Controls.Add(this.grpAccount);
             this.Controls.Add(this.grpDirectory);
             this.Controls.Add(this.grpFiles);

@@ -35,6 +35,9 @@ namespace RDS
             }
 
             string results = new StreamReader(httpResponse.GetResponseStream()).ReadToEnd();
+            // Closed, so the connection goes back to the pool; two unclosed responses block the
+            // next request until it times out.
+            httpResponse.Close();
             
 
             try
@@ -92,14 +95,16 @@ namespace RDS
                 httpResponse = (HttpWebResponse)we.Response;
                 if (httpResponse != null)
                 {
+                    HttpStatusCode status = httpResponse.StatusCode;
+                    httpResponse.Close();
                     // 403 means the customer ID is not licensed (code 3202); 401 means bad e-mail
                     // or password (code 3201). Any other status falls through to the generic
                     // message.
-                    if (HttpStatusCode.Forbidden == httpResponse.StatusCode)
+                    if (HttpStatusCode.Forbidden == status)
                     {
                         throw new Exception(string.Format("Customer ID: {0} is not licensed with Ralrevio.\nPlease contact Ralrevio Support and report error code 3202.", customerID_Entered));
                     }
-                    else if (httpResponse.StatusCode == HttpStatusCode.Unauthorized)
+                    else if (status == HttpStatusCode.Unauthorized)
                     {
                         // The e-mail is logged but the password never is; the thrown message
                         // deliberately names neither value.
@@ -115,6 +120,9 @@ namespace RDS
             }
 
             string results = new StreamReader(httpResponse.GetResponseStream()).ReadToEnd();
+            // Closed, so the connection goes back to the pool; two unclosed responses block the
+            // next request until it times out.
+            httpResponse.Close();
 
             try
             {
