@@ -47,7 +47,7 @@ namespace System.DirectoryServices
                     }
                     finally
                     {
-                        connection.Disconnect();
+                        Disconnect(connection);
                     }
                 }
                 return properties;
@@ -96,8 +96,23 @@ namespace System.DirectoryServices
             catch (Exception)
             {
                 if (connection.Connected)
-                    connection.Disconnect();
+                    Disconnect(connection);
                 throw;
+            }
+        }
+
+        /// <summary>
+        /// Novell's Disconnect now and then throws NullReferenceException from a race in its own
+        /// shutdown, after the work is done; that is not a failure of the call.
+        /// </summary>
+        internal static void Disconnect(LdapConnection connection)
+        {
+            try
+            {
+                connection.Disconnect();
+            }
+            catch (NullReferenceException)
+            {
             }
         }
 

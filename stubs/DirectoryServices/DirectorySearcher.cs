@@ -65,7 +65,7 @@ namespace System.DirectoryServices
             }
             finally
             {
-                connection.Disconnect();
+                DirectoryEntry.Disconnect(connection);
             }
         }
     }
