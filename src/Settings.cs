@@ -130,7 +130,7 @@ namespace RDS
             }
             // The /customer-id switch names the customer that a sync without a Ralrevio e-mail
             // uses.
-            if (settings != null && Program.Args != null && Program.Args.CustomerID != null)
+            if (settings != null && Program.Args.CustomerID != null)
             {
                 settings.CustomerID = Program.Args.CustomerID;
             }

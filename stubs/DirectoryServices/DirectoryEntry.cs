@@ -43,7 +43,7 @@ namespace System.DirectoryServices
                         LdapEntry entry = Search(connection, baseDN, LdapConnection.SCOPE_BASE, "(objectClass=*)", null, 1)[0];
                         properties = new PropertyCollection();
                         foreach (LdapAttribute attribute in entry.getAttributeSet())
-                            properties.Add(attribute.Name, new PropertyValueCollection(Values(attribute)));
+                            properties.Add(attribute);
                     }
                     finally
                     {
@@ -128,7 +128,7 @@ namespace System.DirectoryServices
                 LdapSearchConstraints constraints = new LdapSearchConstraints();
                 constraints.MaxResults = max;
                 LdapSearchResults results = connection.Search(baseDN, scope, filter, attributes, false, constraints);
-                while (results.hasMore() && (max == 0 || entries.Count < max))
+                while ((max == 0 || entries.Count < max) && results.hasMore())
                 {
                     try
                     {
@@ -141,8 +141,6 @@ namespace System.DirectoryServices
             }
             catch (LdapException ex)
             {
-                if (ex.ResultCode == LdapException.SIZE_LIMIT_EXCEEDED && entries.Count > 0)
-                    return entries;
                 string message = ex.LdapErrorMessage == null ? ex.Message : ex.Message + ": " + ex.LdapErrorMessage;
                 throw new COMException(message, ex);
             }
@@ -169,30 +167,39 @@ namespace System.DirectoryServices
         }
     }
 
-    public class PropertyCollection : Dictionary<string, PropertyValueCollection>
+    /// <summary>
+    /// Attribute values by name, ignoring case; an attribute that is not there reads as an empty
+    /// collection, never null.
+    /// </summary>
+    public class AttributeCollection<T> : Dictionary<string, T> where T : List<object>, new()
     {
-        public PropertyCollection() : base(StringComparer.OrdinalIgnoreCase)
+        public AttributeCollection() : base(StringComparer.OrdinalIgnoreCase)
         {
         }
 
-        /// <summary>
-        /// An attribute the object does not have reads as an empty collection.
-        /// </summary>
-        public new PropertyValueCollection this[string name]
+        public new T this[string name]
         {
             get
             {
-                PropertyValueCollection values;
-                return TryGetValue(name, out values) ? values : new PropertyValueCollection(new object[0]);
+                T values;
+                return TryGetValue(name, out values) ? values : new T();
             }
         }
+
+        internal void Add(LdapAttribute attribute)
+        {
+            T values = new T();
+            values.AddRange(DirectoryEntry.Values(attribute));
+            Add(attribute.Name, values);
+        }
+    }
+
+    public class PropertyCollection : AttributeCollection<PropertyValueCollection>
+    {
     }
 
     public class PropertyValueCollection : List<object>
     {
-        public PropertyValueCollection(object[] values) : base(values)
-        {
-        }
 
         /// <summary>
         /// Null for no value, the value itself for one, all of them as object[] for more.

@@ -101,35 +101,15 @@ namespace System.DirectoryServices
         internal SearchResult(LdapEntry entry)
         {
             foreach (LdapAttribute attribute in entry.getAttributeSet())
-                Properties.Add(attribute.Name, new ResultPropertyValueCollection(DirectoryEntry.Values(attribute)));
-            if (!Properties.ContainsKey("distinguishedName"))
-                Properties.Add("distinguishedName", new ResultPropertyValueCollection(new object[] { entry.DN }));
+                Properties.Add(attribute);
         }
     }
 
-    public class ResultPropertyCollection : Dictionary<string, ResultPropertyValueCollection>
+    public class ResultPropertyCollection : AttributeCollection<ResultPropertyValueCollection>
     {
-        public ResultPropertyCollection() : base(StringComparer.OrdinalIgnoreCase)
-        {
-        }
-
-        /// <summary>
-        /// Never null: an attribute the result does not have reads as an empty collection.
-        /// </summary>
-        public new ResultPropertyValueCollection this[string name]
-        {
-            get
-            {
-                ResultPropertyValueCollection values;
-                return TryGetValue(name, out values) ? values : new ResultPropertyValueCollection(new object[0]);
-            }
-        }
     }
 
     public class ResultPropertyValueCollection : List<object>
     {
-        public ResultPropertyValueCollection(object[] values) : base(values)
-        {
-        }
     }
 }
