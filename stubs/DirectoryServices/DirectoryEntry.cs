@@ -93,17 +93,17 @@ namespace System.DirectoryServices
                         .getAttribute("defaultNamingContext").StringValue;
                 return connection;
             }
-            catch (Exception)
+            catch (LdapException ex)
             {
-                if (connection.Connected)
-                    Disconnect(connection);
-                throw;
+                Disconnect(connection);
+                throw Failure(ex);
             }
         }
 
         /// <summary>
-        /// Novell's Disconnect now and then throws NullReferenceException from a race in its own
-        /// shutdown, after the work is done; that is not a failure of the call.
+        /// Novell's Disconnect now and then throws from its own shutdown (a race in it, or a
+        /// connection the server has closed), after the work is done; that is not a failure of the
+        /// call.
         /// </summary>
         internal static void Disconnect(LdapConnection connection)
         {
@@ -111,9 +111,17 @@ namespace System.DirectoryServices
             {
                 connection.Disconnect();
             }
-            catch (NullReferenceException)
+            catch (Exception)
             {
             }
+        }
+
+        /// <summary>
+        /// An LDAP failure as ADSI reports it, with the server's own message.
+        /// </summary>
+        static COMException Failure(LdapException ex)
+        {
+            return new COMException(ex.LdapErrorMessage == null ? ex.Message : ex.Message + ": " + ex.LdapErrorMessage, ex);
         }
 
         /// <summary>
@@ -141,8 +149,7 @@ namespace System.DirectoryServices
             }
             catch (LdapException ex)
             {
-                string message = ex.LdapErrorMessage == null ? ex.Message : ex.Message + ": " + ex.LdapErrorMessage;
-                throw new COMException(message, ex);
+                throw Failure(ex);
             }
             if (entries.Count == 0 && scope == LdapConnection.SCOPE_BASE)
                 throw new COMException("There is no such object on the server.");
