@@ -104,7 +104,6 @@ namespace RDS
                 return;
 
             ReadFields();
-            Settings settings = Settings;
             Worker = new DirectoryWorker();
             Worker.Control = new WorkerControl();
             Worker.Progress = OnProgress;
@@ -116,7 +115,7 @@ namespace RDS
                 string error = null;
                 try
                 {
-                    Worker.ProcessActiveDirectories(settings);
+                    Worker.ProcessActiveDirectories(Settings);
                 }
                 catch (Exception ex)
                 {
