@@ -93,10 +93,12 @@ namespace System.DirectoryServices
                         .getAttribute("defaultNamingContext").StringValue;
                 return connection;
             }
-            catch (LdapException ex)
+            catch (Exception ex)
             {
                 Disconnect(connection);
-                throw Failure(ex);
+                if (ex is LdapException)
+                    throw Failure((LdapException)ex);
+                throw;
             }
         }
 
