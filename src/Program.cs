@@ -251,6 +251,7 @@ namespace RDS
             Path = System.IO.Path.GetDirectoryName(args[0]);
 
             Args = new Arguments();
+            Args.Quiet = Array.Exists(args, arg => string.Compare("/quiet", arg, true) == 0); // before the switch checks below
 
             if (args.Length > 1)
             {
@@ -260,13 +261,13 @@ namespace RDS
                     {
                         if (i + 1 >= args.Length)
                         {
-                            MessageBox.Show("Missing customer ID with /customer-id switch.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            ShowMessage("Missing customer ID with /customer-id switch.", "Error", MessageBoxIcon.Error);
                             return;
                         }
                         i++;
                         if (!Regex.IsMatch(args[i], @"(?i)^[A-Z0-9]{2}-[A-Z0-9]{4}-[A-Z0-9]{4}$"))
                         {
-                            MessageBox.Show("Invalid customer ID format with /customer-id switch (expecting XX-XXXX-XXXX).", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            ShowMessage("Invalid customer ID format with /customer-id switch (expecting XX-XXXX-XXXX).", "Error", MessageBoxIcon.Error);
                             return;
                         }
                         Args.CustomerID = args[i];
@@ -275,7 +276,7 @@ namespace RDS
                     {
                         if (i + 1 >= args.Length)
                         {
-                            MessageBox.Show("Missing environment name with /env switch.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            ShowMessage("Missing environment name with /env switch.", "Error", MessageBoxIcon.Error);
                             return;
                         }
                         i++;
@@ -294,7 +295,7 @@ namespace RDS
                     {
                         if (i + 1 >= args.Length)
                         {
-                            MessageBox.Show("Missing NETBIOS name with /netbiosname switch.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            ShowMessage("Missing NETBIOS name with /netbiosname switch.", "Error", MessageBoxIcon.Error);
                             return;
                         }
                         i++;
@@ -304,7 +305,7 @@ namespace RDS
                     {
                         if (i + 1 >= args.Length)
                         {
-                            MessageBox.Show("Missing service URL with /service-url switch.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            ShowMessage("Missing service URL with /service-url switch.", "Error", MessageBoxIcon.Error);
                             return;
                         }
                         i++;
@@ -464,7 +465,7 @@ namespace RDS
                             }
                             catch (Exception ex)
                             {
-                                MessageBox.Show(ex.Message, SettingsError, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                ShowMessage(ex.Message, SettingsError, MessageBoxIcon.Error);
                                 string message = String.Format(UserAuthFailed, settings.RelayEmail, ex.Message);
                                 Logger.Error(message);
                                 return;
@@ -473,7 +474,7 @@ namespace RDS
                         }
                         else
                         {
-                            MessageBox.Show("Please save settings to update format or specify a customer ID.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            ShowMessage("Please save settings to update format or specify a customer ID.", "Error", MessageBoxIcon.Error);
                             return;
                         }
                         if (user.CloudRostering)
@@ -540,7 +541,7 @@ namespace RDS
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show(ex.Message, SettingsError, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        ShowMessage(ex.Message, SettingsError, MessageBoxIcon.Error);
                         string message = String.Format(UserAuthFailed, settings.RelayEmail, ex.Message);
                         Logger.Error(message);
                         return;
@@ -549,7 +550,7 @@ namespace RDS
                 }
                 else
                 {
-                    MessageBox.Show("Please save settings to update format or specify a customer ID.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    ShowMessage("Please save settings to update format or specify a customer ID.", "Error", MessageBoxIcon.Error);
                     return;
                 }
 
@@ -560,7 +561,7 @@ namespace RDS
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("Failed to upload directory file.\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    ShowMessage("Failed to upload directory file.\n\n" + ex.Message, "Error", MessageBoxIcon.Error);
                     return;
                 }
                 return;
@@ -586,7 +587,7 @@ namespace RDS
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show(ex.Message, SettingsError, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        ShowMessage(ex.Message, SettingsError, MessageBoxIcon.Error);
                         string message = String.Format(UserAuthFailed, settings.RelayEmail, ex.Message);
                         Logger.Error(message);
                         return;
@@ -594,7 +595,7 @@ namespace RDS
                     if (!user.CloudRostering)
                     {
                         Logger.Error(OneRosterSmartSyncOnlySyncNow);
-                        MessageBox.Show(OneRosterSmartSyncOnlySyncNow, SettingsError, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        ShowMessage(OneRosterSmartSyncOnlySyncNow, SettingsError, MessageBoxIcon.Error);
                         return;
                     }
 
@@ -602,7 +603,7 @@ namespace RDS
                 }
                 else
                 {
-                    MessageBox.Show("Please save settings to update format or specify a customer ID.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    ShowMessage("Please save settings to update format or specify a customer ID.", "Error", MessageBoxIcon.Error);
                     return;
                 }
 
@@ -613,7 +614,7 @@ namespace RDS
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("Failed to upload OneRoster file.\n\n" + ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    ShowMessage("Failed to upload OneRoster file.\n\n" + ex.Message, "Error", MessageBoxIcon.Error);
                     return;
                 }
                 return;
@@ -639,7 +640,7 @@ namespace RDS
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show(ex.Message, SettingsError, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        ShowMessage(ex.Message, SettingsError, MessageBoxIcon.Error);
                         string message = String.Format(UserAuthFailed, settings.RelayEmail, ex.Message);
                         Logger.Error(message);
                         return;
@@ -649,7 +650,7 @@ namespace RDS
                 }
                 else
                 {
-                    MessageBox.Show("Please save settings to update format or specify a customer ID.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    ShowMessage("Please save settings to update format or specify a customer ID.", "Error", MessageBoxIcon.Error);
                     return;
                 }
 
@@ -701,12 +702,25 @@ namespace RDS
             UpdateURL = url + "/update";
         }
 
+        /// <summary>
+        /// Shows a message box; with /quiet its text goes to the log instead.
+        /// </summary>
+        public static void ShowMessage(string text, string caption, MessageBoxIcon icon)
+        {
+            if (Args.Quiet)
+            {
+                Logger.Log(icon == MessageBoxIcon.Error ? LogLevel.Error : LogLevel.Warn, "{0}: {1}", caption, text);
+                return;
+            }
+            MessageBox.Show(text, caption, MessageBoxButtons.OK, icon);
+        }
+
         public static Mutex OpenSyncMutex()
         {
             Mutex syncMutex;
             if (Mutex.TryOpenExisting("_LS_RDS_MTX", out syncMutex))
             {
-                MessageBox.Show("Another instance is already performing a directory sync.", "Information", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                ShowMessage("Another instance is already performing a directory sync.", "Information", MessageBoxIcon.Exclamation);
                 return null;
             }
             return new Mutex(false, "_LS_RDS_MTX");

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -128,11 +127,7 @@ namespace RDS.Tests
 
             using (var server = StartService())
             {
-                Process process = Process.Start(new ProcessStartInfo("mono",
-                    "\"" + typeof(Program).Assembly.Location + "\" /sync /customer-id XX-XXXX-XXXX /noupload /writeextract /service-url " + server.BaseURL)
-                { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
-                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-                Assert.True(process.WaitForExit(120000));
+                string output = RunProgram("/sync /customer-id XX-XXXX-XXXX /noupload /writeextract /service-url " + server.BaseURL);
                 Assert.True(File.Exists(DataFile("Directory.json")), output);
             }
 

@@ -56,5 +56,27 @@ namespace RDS.Tests
                 Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(filename)), Encoding.ASCII.GetString(Uploaded(server, PlainCustomer, "directory")));
             }
         }
+
+        [Fact]
+        public void QuietCommandLinesLogTheirMessagesInsteadOfWaitingOnABox()
+        {
+            Reset();
+            Settings settings = Settings.Create();
+            settings.RelayCustomerID = PlainCustomer;
+            settings.RelayEmail = "plain@school.test";
+            settings.RelayPassword = "PlainV2!";
+            settings.Save();
+            File.Delete(DataFile("RDS.log"));
+
+            using (var server = StartService())
+            {
+                RunProgram("/upload /quiet /service-url " + server.BaseURL);
+            }
+            RunProgram("/sync /customer-id BAD /quiet");
+
+            string log = File.ReadAllText(DataFile("RDS.log"));
+            Assert.Contains("ERROR " + Program.SettingsError + ": " + string.Format(Program.LicenseError, PlainCustomer), log);
+            Assert.Contains("ERROR Error: Invalid customer ID format with /customer-id switch", log);
+        }
     }
 }

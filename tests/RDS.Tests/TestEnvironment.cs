@@ -1,8 +1,10 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
@@ -93,6 +95,23 @@ namespace RDS.Tests
             Program.ChallengeKey = "test-challenge-key";
             Program.PresignKey = "test-presign-key";
             return server;
+        }
+
+        /// <summary>
+        /// Runs RDS.exe with the given switches and returns what it printed; one that has not ended
+        /// within two minutes is killed and fails the test.
+        /// </summary>
+        public static string RunProgram(string arguments)
+        {
+            Process process = Process.Start(new ProcessStartInfo("mono", "\"" + typeof(Program).Assembly.Location + "\" " + arguments)
+            { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
+            Task<string> output = process.StandardOutput.ReadToEndAsync();
+            Task<string> error = process.StandardError.ReadToEndAsync();
+            bool ended = process.WaitForExit(120000);
+            if (!ended)
+                process.Kill();
+            Assert.True(ended, "RDS.exe " + arguments + " did not end");
+            return output.Result + error.Result;
         }
 
         /// <summary>
