@@ -190,7 +190,8 @@ namespace RDS
 
                     try
                     {
-                        foreach (SearchResult result in searcher.FindAll())
+                        using (SearchResultCollection results = searcher.FindAll())
+                        foreach (SearchResult result in results)
                         {
                             string dn = result.Properties["distinguishedName"][0].ToString();
 
@@ -202,13 +203,17 @@ namespace RDS
                     {
                         MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-                        return;
+                        break;
                     }
                     catch (Exception ex)
                     {
                         MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-                        return;
+                        break;
+                    }
+                    finally
+                    {
+                        entry.Dispose();
                     }
                 }
             }

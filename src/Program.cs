@@ -149,7 +149,7 @@ namespace RDS
         {
             try
             {
-                Registry.SetValue(RegKeyPath, name, DateTime.Now.ToString("yyyy-MM-dd HH:mm"));
+                Registry.SetValue(RegKeyPath, name, time.ToString("yyyy-MM-dd HH:mm"));
             }
             catch (Exception ex)
             {
@@ -431,8 +431,10 @@ namespace RDS
                 SetLastSync(DateTime.Now);
 
                 Logger.Info("Waiting to sync...");
-                using (OpenSyncMutex())
+                using (Mutex syncMutex = OpenSyncMutex())
                 {
+                    if (syncMutex == null)
+                        return;
                     Logger.Info("Loading settings");
                     Settings settings = Settings.Load();
 
@@ -717,13 +719,15 @@ namespace RDS
 
         public static Mutex OpenSyncMutex()
         {
-            Mutex syncMutex;
-            if (Mutex.TryOpenExisting("_LS_RDS_MTX", out syncMutex))
+            bool createdNew;
+            Mutex syncMutex = new Mutex(false, "_LS_RDS_MTX", out createdNew);
+            if (!createdNew)
             {
+                syncMutex.Dispose();
                 ShowMessage("Another instance is already performing a directory sync.", "Information", MessageBoxIcon.Exclamation);
                 return null;
             }
-            return new Mutex(false, "_LS_RDS_MTX");
+            return syncMutex;
         }
 
         public static void CheckAutoUpdate()

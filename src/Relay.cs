@@ -31,6 +31,8 @@ namespace RDS
             }
             catch (Exception e)
             {
+                if (e is WebException && ((WebException)e).Response != null)
+                    ((WebException)e).Response.Close();
                 throw new Exception("Failed to send challenge request: " + e.Message, e);
             }
 

@@ -130,7 +130,7 @@ namespace RDS {
                         dynamic oujson = new JObject();
                         oujson.objectGUID = parent.ObjectGUID.ToString();
                         oujson.dn = WithoutDC(parent.DN);
-                        if(directory.Filters.Any(x => x.Type == FilterType.Group && x.Staff && x.DN == parent.DN)) {
+                        if(directory.Filters.Any(x => x.Type == FilterType.OU && x.Staff && x.DN == parent.DN)) {
                             oujson.staff = true;
                         }
                         if(parent.Parent != null) {
@@ -138,16 +138,16 @@ namespace RDS {
                         }
 
                         dynamic users = new JArray();
-                        // Group membership is found from each user's Groups list, so a group with
-                        // no cached members gets no members key.
+                        // A parent OU's members are the cached users whose OU it is, as in the OU
+                        // section above; one with none gets no members key.
                         foreach(var groupuser in cache.Users) {
-                            if(groupuser.Value.Groups.Contains(parent.DN)) {
+                            if(groupuser.Value.OU == parent.DN) {
                                 users.Add(groupuser.Value.ObjectGUID.ToString());
                             }
                         }
                         if(users.Count > 0) oujson.members = users;
 
-                        root.groups.Add(oujson);
+                        root.ous.Add(oujson);
                     }
                 }
 

@@ -148,10 +148,10 @@ namespace RDS
             Crypto crypto = new Crypto(CryptoPassword, CryptoSalt);
             RelayPassword = crypto.Encrypt(RelayPassword);
             Directory.Password = crypto.Encrypt(Directory.Password);
-            List<string> strings = new List<string>(EmailAttribute);
+            List<string> strings = EmailAttribute;
             if (EmailAttribute.Count == 1 && String.Compare(EmailAttribute[0], "mail") == 0)
             {
-                EmailAttribute.Clear();
+                EmailAttribute = new List<string>();
             }
             try
             {
@@ -182,7 +182,10 @@ namespace RDS
 
         public Settings DeepCopy()
         {
-            return (Settings)MemberwiseClone();
+            Settings settings = (Settings)MemberwiseClone();
+            settings.EmailAttribute = new List<string>(EmailAttribute);
+            settings.Directory = Directory.DeepCopy();
+            return settings;
         }
     }
 }

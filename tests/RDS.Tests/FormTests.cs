@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -48,6 +49,18 @@ namespace RDS.Tests
                 Assert.Equal("mail,proxyAddresses", Find<TextBox>(form, "txtEmailAttribute").Text);
                 Assert.True(Find<CheckBox>(form, "chkMapUPN").Checked);
             }
+
+            // Saving the default "mail" keeps the list that was handed in, and a deep copy shares
+            // nothing with its original.
+            Settings settings = DirectorySettings();
+            List<string> attributes = settings.EmailAttribute;
+            settings.Save();
+            Assert.Equal(new[] { "mail" }, attributes);
+            Settings copy = settings.DeepCopy();
+            copy.EmailAttribute.Add("proxyAddresses");
+            copy.Directory.Filters.Add(new Filter(FilterType.OU, StudentsOU));
+            Assert.Equal(new[] { "mail" }, settings.EmailAttribute);
+            Assert.Empty(settings.Directory.Filters);
         }
 
         [Fact]
