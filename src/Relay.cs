@@ -31,8 +31,8 @@ namespace RDS
             }
             catch (Exception e)
             {
-                if (e is WebException && ((WebException)e).Response != null)
-                    ((WebException)e).Response.Close();
+                if (e is WebException we && we.Response != null)
+                    we.Response.Close();
                 throw new Exception("Failed to send challenge request: " + e.Message, e);
             }
 
