@@ -20,9 +20,9 @@ namespace RDS
 
         public const string RegKeyPath = @"HKEY_LOCAL_MACHINE\SOFTWARE\Ralrevio Systems\Relay Directory Sync";
         public const string OneRosterWaitTime = "WaitTime";
-        public const int OneRosterWaitTimeDefalt = 30;
+        public const int OneRosterWaitTimeDefault = 30;
         public const string SyncCSVFileWaitTime = "CSVFileWaitTime";
-        public const int SyncCSVFileWaitTimeDefalt = 60;
+        public const int SyncCSVFileWaitTimeDefault = 60;
 
         public const string DirectoryFilename = "Directory.json";
         public const string OneRosterFilename = "OneRoster.zip";
@@ -76,16 +76,16 @@ namespace RDS
             int waitTimeValue = -1;
             try
             {
-                waitTimeValue = (int)Registry.GetValue(RegKeyPath, OneRosterWaitTime, OneRosterWaitTimeDefalt);
+                waitTimeValue = (int)Registry.GetValue(RegKeyPath, OneRosterWaitTime, OneRosterWaitTimeDefault);
                 if (waitTimeValue < 1)
                 {
                     Logger.Info("WaitTime registry value: {0}  is out of range.   Setting waitTimeValue = OneRosterWaitTimeDefault", waitTimeValue);
-                    waitTimeValue = OneRosterWaitTimeDefalt;
+                    waitTimeValue = OneRosterWaitTimeDefault;
                 }
             }
             catch (Exception)
             {
-                waitTimeValue = OneRosterWaitTimeDefalt;
+                waitTimeValue = OneRosterWaitTimeDefault;
             }
             return waitTimeValue;
         }
@@ -94,16 +94,16 @@ namespace RDS
             int waitTimeValue = -1;
             try
             {
-                waitTimeValue = (int)Registry.GetValue(RegKeyPath, SyncCSVFileWaitTime, SyncCSVFileWaitTimeDefalt);
+                waitTimeValue = (int)Registry.GetValue(RegKeyPath, SyncCSVFileWaitTime, SyncCSVFileWaitTimeDefault);
                 if (waitTimeValue < 1)
                 {
-                    Logger.Info("SyncCSVFile WaitTime registry value: {0}  is out of range.   Setting waitTimeValue = SyncCSVFileWaitTimeDefalt", waitTimeValue);
-                    waitTimeValue = SyncCSVFileWaitTimeDefalt;
+                    Logger.Info("SyncCSVFile WaitTime registry value: {0}  is out of range.   Setting waitTimeValue = SyncCSVFileWaitTimeDefault", waitTimeValue);
+                    waitTimeValue = SyncCSVFileWaitTimeDefault;
                 }
             }
             catch (Exception)
             {
-                waitTimeValue = SyncCSVFileWaitTimeDefalt;
+                waitTimeValue = SyncCSVFileWaitTimeDefault;
             }
             return waitTimeValue;
         }
