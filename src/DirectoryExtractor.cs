@@ -118,7 +118,7 @@ namespace RDS
 
                         // Stays null unless PrependDomain is set, in which case users are tagged
                         // with the root NetBIOS name.
-                        var domain = (string)null;
+                        string domain = null;
 
                         if (Settings.PrependDomain)
                             domain = Cache.NetBIOSName;
@@ -248,7 +248,7 @@ namespace RDS
                             {
                                 Program.Logger.Info("ScanEntireForest Extracting subdirectory {0} users", subDirectory.DN);
 
-                                var domain = (string)null;
+                                string domain = null;
 
                                 if (Settings.PrependDomain)
                                     domain = subDirectory.NetBIOSName;
@@ -468,7 +468,7 @@ namespace RDS
 
                     object value = null;
 
-                    var NetBIOSName = (string)null;
+                    string NetBIOSName = null;
                     ResultPropertyValueCollection values = result.Properties["nETBIOSName"];
 
                     if (values != null && values.Count > 0)
@@ -484,7 +484,7 @@ namespace RDS
                     if (NetBIOSName == null)
                         continue;
 
-                    var DNSRoot = (string)null;
+                    string DNSRoot = null;
                     values = result.Properties["dnsRoot"];
 
                     if (values != null && values.Count > 0)
@@ -495,7 +495,7 @@ namespace RDS
                             DNSRoot = value.ToString();
                     }
 
-                    var DN = (string)null;
+                    string DN = null;
                     values = result.Properties["nCName"];
 
                     if (values != null && values.Count > 0)
