@@ -577,11 +577,11 @@ namespace RDS
                     return;
                 }
 
-                string onerosterFilename = Path.Combine(Program.ActiveDirectoryPath, "Directory.json");
-                Program.Logger.Info("Writing Active Directory file " + onerosterFilename);
+                string directoryFilename = Path.Combine(Program.ActiveDirectoryPath, "Directory.json");
+                Program.Logger.Info("Writing Active Directory file " + directoryFilename);
                 try
                 {
-                    using (FileStream stream = new FileStream(onerosterFilename, FileMode.Create, FileAccess.Write))
+                    using (FileStream stream = new FileStream(directoryFilename, FileMode.Create, FileAccess.Write))
                     {
                         using (RelayWriter writer = new RelayWriter(stream))
                         {
@@ -594,7 +594,7 @@ namespace RDS
                 }
                 catch (Exception e)
                 {
-                    Program.Logger.Error("Failed to write Active Directory file {0}: {1}", onerosterFilename, e.Message);
+                    Program.Logger.Error("Failed to write Active Directory file {0}: {1}", directoryFilename, e.Message);
                     Status.Operation = WorkerOperation.Error;
                     Status.Error = e.Message;
                     if (Progress != null)
@@ -621,7 +621,7 @@ namespace RDS
                     {
                         // The exception detail is dropped here; UploadActiveDirectoryFile has
                         // already logged it.
-                        UploadActiveDirectoryFile(customerID, onerosterFilename);
+                        UploadActiveDirectoryFile(customerID, directoryFilename);
                     }
                     catch (Exception)
                     {
