@@ -307,7 +307,7 @@ namespace RDS
         /// </summary>
         public void UploadOneRosterFile(Settings settings)
         {
-            string onerosterFilename = Path.Combine(settings.ORDirectory, "OneRoster.zip");
+            string onerosterFilename = Path.Combine(settings.ORDirectory, Program.OneRosterFilename);
             Program.Logger.Info(string.Format("Upload OneRoster File: looking for file {0}.", onerosterFilename));
             if (!File.Exists(onerosterFilename))
             {
@@ -323,7 +323,7 @@ namespace RDS
             }
             try
             {
-                RotateFilenames(settings.ORDirectory, "OneRoster.zip", 3);
+                RotateFilenames(settings.ORDirectory, Program.OneRosterFilename, 3);
             }
             catch (System.Exception)
             {
@@ -347,7 +347,7 @@ namespace RDS
 
         public void Uploadv3CSV(Settings settings)
         {
-            string output = Path.Combine(settings.CSVDirectory, "LSv3CSV.zip");
+            string output = Path.Combine(settings.CSVDirectory, Program.v3CSVFilename);
             Program.Logger.Info(string.Format("Upload v3 CSV: looking for file {0}.", output));
             if (!File.Exists(output))
             {
@@ -363,7 +363,7 @@ namespace RDS
             }
             try
             {
-                RotateFilenames(settings.CSVDirectory, "LSv3CSV.zip", 3);
+                RotateFilenames(settings.CSVDirectory, Program.v3CSVFilename, 3);
             }
             catch (System.Exception)
             {
@@ -387,7 +387,7 @@ namespace RDS
 
         public void Uploadv2CSV(Settings settings)
         {
-            string output = Path.Combine(settings.CSVDirectory, "LSv2CSV.zip");
+            string output = Path.Combine(settings.CSVDirectory, Program.v2CSVFilename);
             Program.Logger.Info(string.Format("Upload v2 CSV: looking for file {0}.", output));
             if (!File.Exists(output))
             {
@@ -403,7 +403,7 @@ namespace RDS
             }
             try
             {
-                RotateFilenames(settings.CSVDirectory, "LSv2CSV.zip", 3);
+                RotateFilenames(settings.CSVDirectory, Program.v2CSVFilename, 3);
             }
             catch (System.Exception)
             {
@@ -577,7 +577,7 @@ namespace RDS
                     return;
                 }
 
-                string directoryFilename = Path.Combine(Program.ActiveDirectoryPath, "Directory.json");
+                string directoryFilename = Path.Combine(Program.ActiveDirectoryPath, Program.DirectoryFilename);
                 Program.Logger.Info("Writing Active Directory file " + directoryFilename);
                 try
                 {

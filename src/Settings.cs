@@ -86,11 +86,11 @@ namespace RDS
                     }
                     if (settings.ORDirectory == null)
                     {
-                        settings.ORDirectory = @"C:\ProgramData\Ralrevio Systems\Relay Directory Sync";
+                        settings.ORDirectory = Program.Default_OneRosterDirectory;
                     }
                     if (settings.CSVDirectory == null)
                     {
-                        settings.CSVDirectory = @"C:\ProgramData\Ralrevio Systems\Relay Directory Sync";
+                        settings.CSVDirectory = Program.Default_CSVDirectory;
                     }
                     // An empty list on disk means the default "mail"; Save strips that default
                     // again, so the two stay in step.
