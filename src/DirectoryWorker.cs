@@ -52,7 +52,7 @@ namespace RDS
                     r.Close();
                     if (HttpStatusCode.Forbidden == status) // licensing error
                     {
-                        throw new Exception($"Customer ID: {customerID} is not licensed with Ralrevio.\nPlease contact Ralrevio Support and report error code 3202.");
+                        throw new Exception(string.Format(Program.LicenseError, customerID));
                     }
                 }
 
@@ -432,7 +432,7 @@ namespace RDS
                 }
                 catch (Exception ex)
                 {
-                    string message = string.Format("Failed to obtain customer ID from Relay for user {0}, {1}.", settings.RelayEmail, ex.Message);
+                    string message = string.Format(Program.UserAuthFailed, settings.RelayEmail, ex.Message);
                     Program.Logger.Error(message);
                     Status.Operation = WorkerOperation.Error;
                     Status.Error = ex.Message;
@@ -442,7 +442,7 @@ namespace RDS
                     }
                     return;
                 }
-                Program.Logger.Info(string.Format("Received customer ID {0} from Ralrevio challenge.", customerID));
+                Program.Logger.Info(string.Format(Program.UserAuthSuccess, customerID));
             }
             else
             {

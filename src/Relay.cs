@@ -104,13 +104,13 @@ namespace RDS
                     // message.
                     if (HttpStatusCode.Forbidden == status)
                     {
-                        throw new Exception(string.Format("Customer ID: {0} is not licensed with Ralrevio.\nPlease contact Ralrevio Support and report error code 3202.", customerID_Entered));
+                        throw new Exception(string.Format(Program.LicenseError, customerID_Entered));
                     }
                     else if (status == HttpStatusCode.Unauthorized)
                     {
                         // The e-mail is logged but the password never is; the thrown message
                         // deliberately names neither value.
-                        Program.Logger.Error("There is a problem with the account authentication using Email: {0}.\nPlease contact Ralrevio Support and report error code 3201.", email);
+                        Program.Logger.Error(Program.EmailAuthError, email);
                         throw new Exception("Failed Email: & Password: authentication.");
                     }
                 }
@@ -148,7 +148,7 @@ namespace RDS
             // returned. Throws if the service omits customer_id, since CustomerID is then null.
             if (relayUser.CustomerID.ToUpperInvariant() != customerID_Entered.ToUpperInvariant())
             {
-                Program.Logger.Error("There is a problem with the account authentication using Customer ID: {0}.\nPlease contact Ralrevio Support and report error code 3200.", customerID_Entered);
+                Program.Logger.Error(Program.CustomerIdError, customerID_Entered);
                 throw new Exception("\nThe customer ID that you Entered on the settings page, does not match the customer ID returned from your authentication.\n\nYour customer ID may be found in Ralrevio Filter by going to Settings->General and looking for the customer ID field.\n\nYour customer ID is going to be in the format of nn-nnnn-nnnn.");
             }
 
