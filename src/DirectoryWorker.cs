@@ -313,22 +313,8 @@ namespace RDS
             {
                 throw new System.Exception(onerosterFilename + " file not found.");
             }
-            try
-            {
-                UploadOneRosterFile(settings.RelayCustomerID, onerosterFilename);
-            }
-            catch (System.Exception)
-            {
-                throw;
-            }
-            try
-            {
-                RotateFilenames(settings.ORDirectory, Program.OneRosterFilename, 3);
-            }
-            catch (System.Exception)
-            {
-                throw;
-            }
+            UploadOneRosterFile(settings.RelayCustomerID, onerosterFilename);
+            RotateFilenames(settings.ORDirectory, Program.OneRosterFilename, 3);
         }
 
         public void Uploadv3CSVFile(string customerID, string filename)
@@ -353,22 +339,8 @@ namespace RDS
             {
                 throw new System.Exception(output + " file not found.");
             }
-            try
-            {
-                Uploadv3CSVFile(settings.RelayCustomerID, output);
-            }
-            catch (System.Exception)
-            {
-                throw;
-            }
-            try
-            {
-                RotateFilenames(settings.CSVDirectory, Program.v3CSVFilename, 3);
-            }
-            catch (System.Exception)
-            {
-                throw;
-            }
+            Uploadv3CSVFile(settings.RelayCustomerID, output);
+            RotateFilenames(settings.CSVDirectory, Program.v3CSVFilename, 3);
         }
 
         public void Uploadv2CSVFile(string customerID, string filename)
@@ -393,22 +365,8 @@ namespace RDS
             {
                 throw new System.Exception(output + " file not found.");
             }
-            try
-            {
-                Uploadv2CSVFile(settings.RelayCustomerID, output);
-            }
-            catch (System.Exception)
-            {
-                throw;
-            }
-            try
-            {
-                RotateFilenames(settings.CSVDirectory, Program.v2CSVFilename, 3);
-            }
-            catch (System.Exception)
-            {
-                throw;
-            }
+            Uploadv2CSVFile(settings.RelayCustomerID, output);
+            RotateFilenames(settings.CSVDirectory, Program.v2CSVFilename, 3);
         }
 
         /// <summary>
