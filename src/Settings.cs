@@ -148,7 +148,7 @@ namespace RDS
             Crypto crypto = new Crypto(CryptoPassword, CryptoSalt);
             RelayPassword = crypto.Encrypt(RelayPassword);
             Directory.Password = crypto.Encrypt(Directory.Password);
-            List<string> strings = EmailAttribute;
+            List<string> saveEmailAttribute = EmailAttribute;
             if (EmailAttribute.Count == 1 && String.Compare(EmailAttribute[0], "mail") == 0)
             {
                 EmailAttribute = new List<string>();
@@ -169,7 +169,7 @@ namespace RDS
             }
             RelayPassword = saveRelayPassword;
             Directory.Password = saveDirectoryPassword;
-            EmailAttribute = strings;
+            EmailAttribute = saveEmailAttribute;
         }
 
         /// <summary>
