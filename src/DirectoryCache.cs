@@ -5,8 +5,6 @@ using System.Linq;
 using System.DirectoryServices;
 using System.Collections;
 
-using StringValueForms = System.Collections.Generic.SortedDictionary<string, byte[]>;
-using DirectoryAPIObjects = System.Collections.Generic.IDictionary<string, System.Collections.Generic.SortedDictionary<string, byte[]>>;
 using System.Runtime.InteropServices;
 using Newtonsoft.Json;
 
