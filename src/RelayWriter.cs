@@ -38,7 +38,7 @@ namespace RDS {
         public void WriteCache(string customerID, string authUserEmail, Directory directory, DirectoryCache cache) {
             // One set covers both OUs and groups, so a DN already written in either section is
             // never written again anywhere in the document.
-            HashSet<string> ous = new HashSet<string>();
+            HashSet<string> written = new HashSet<string>();
 
             dynamic root = new JObject();
             root.CustomerID = customerID;
@@ -48,8 +48,8 @@ namespace RDS {
 
             foreach(var i in cache.OUs) {
                 DirectoryOU ou = i.Value;
-                if(ous.Contains(ou.DN)) continue;
-                ous.Add(ou.DN);
+                if(written.Contains(ou.DN)) continue;
+                written.Add(ou.DN);
 
                 //Add parent OUs if not written already
                 if(ou.Parent != null) {
@@ -62,8 +62,8 @@ namespace RDS {
                     // itself.
                     parents.Reverse();
                     foreach(var parent in parents) {
-                        if(ous.Contains(parent.DN)) continue;
-                        ous.Add(parent.DN);
+                        if(written.Contains(parent.DN)) continue;
+                        written.Add(parent.DN);
 
                         dynamic oujson = new JObject();
                         oujson.objectGUID = parent.ObjectGUID.ToString();
@@ -113,8 +113,8 @@ namespace RDS {
             foreach(var i in cache.Groups) {
                 DirectoryGroup group = i.Value;
                 // This also skips a group whose DN was already written as an OU or as an ancestor.
-                if(ous.Contains(group.DN)) continue;
-                ous.Add(group.DN);
+                if(written.Contains(group.DN)) continue;
+                written.Add(group.DN);
 
                 //Add parent OUs if not written already
                 if(group.Parent != null) {
@@ -124,8 +124,8 @@ namespace RDS {
                     }
                     parents.Reverse();
                     foreach(var parent in parents) {
-                        if(ous.Contains(parent.DN)) continue;
-                        ous.Add(parent.DN);
+                        if(written.Contains(parent.DN)) continue;
+                        written.Add(parent.DN);
 
                         dynamic oujson = new JObject();
                         oujson.objectGUID = parent.ObjectGUID.ToString();
