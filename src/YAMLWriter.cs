@@ -6,14 +6,14 @@ namespace RDS {
     /// <summary>
     /// This writes the current directory objects into a file of format YAML.
     /// </summary>
-    class RocketWriter {
+    class YAMLWriter {
         // Declare our writer.
         private StreamWriter writer;
 
         /// <summary>
         /// Constructor
         /// </summary>
-        public RocketWriter(StreamWriter writer) {
+        public YAMLWriter(StreamWriter writer) {
             // Save the writer.
             this.writer = writer;
         }

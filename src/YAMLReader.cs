@@ -6,7 +6,7 @@ namespace RDS {
     /// Parses a snapshot with four top-level section headers; each record starts with a two-space
     /// "dn: " line and its attributes follow with four-space indentation.
     /// </summary>
-    class RocketReader {
+    class YAMLReader {
         enum Section {
             None,
             Objects,
@@ -17,7 +17,7 @@ namespace RDS {
 
         StreamReader reader;
 
-        public RocketReader(StreamReader reader ) {
+        public YAMLReader(StreamReader reader ) {
             this.reader = reader;
         }
 
