@@ -138,11 +138,8 @@ namespace RDS {
 
                 // Check for primary group ID.
                 if (user.PrimaryGroupID != 0) {
-                    // Format the number.
-                    string number = String.Format("{0}", user.PrimaryGroupID);
-
                     // Write the primary group ID.
-                    writer.WriteLine("    primaryGroupID: {0}", number);
+                    writer.WriteLine("    primaryGroupID: {0}", user.PrimaryGroupID);
                 }
 
                 // Check for a SAM account name.
