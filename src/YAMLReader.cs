@@ -109,7 +109,7 @@ namespace RDS {
                             o = new DirectoryObject();
                             o.DN = dn;
                             // The DN is the cache key; a duplicate DN within a section makes the
-                            // collection's Add throw, assuming these are dictionaries.
+                            // dictionary's Add throw.
                             result.Objects.Add(dn, o);
                         } else if (section == Section.OUs) {
                             ou = new DirectoryOU();
